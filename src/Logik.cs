@@ -44,11 +44,13 @@ namespace SMTPTool
 
     public string KommandoSenden(string Kommando)
      {
-      // A line feed is added only when missing; no carriage return is added.
+      // A line feed is added only when missing, then every line is made to end in CR LF, as SMTP
+      // needs.
       if(!Kommando.EndsWith("\n"))
        {        
         Kommando = Kommando + "\n";
        } // if ende
+      Kommando = Kommando.Replace("\r\n", "\n").Replace("\n", "\r\n");
       ASCIIEncoding MyEncoder = new System.Text.ASCIIEncoding();
       byte[] KommandoSendeByte = MyEncoder.GetBytes(Kommando);      
 
