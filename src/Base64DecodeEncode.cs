@@ -11,8 +11,8 @@ namespace SMTPTool
      {
       try
        {
-        // ASCII maps every non-ASCII character to '?', so such text does not round-trip.
-        byte [] EncDataByte = System.Text.Encoding.ASCII.GetBytes(StringToEncode);        
+        // UTF-8, so that non-ASCII text round-trips.
+        byte [] EncDataByte = System.Text.Encoding.UTF8.GetBytes(StringToEncode);        
         return Convert.ToBase64String(EncDataByte);
        }
       catch (Exception)
@@ -35,7 +35,7 @@ namespace SMTPTool
       try
        {
         byte[] DecDataByte = Convert.FromBase64String(StringToDecode);
-        return System.Text.Encoding.ASCII.GetString(DecDataByte);      
+        return System.Text.Encoding.UTF8.GetString(DecDataByte);      
        }
       catch (Exception)
        {
@@ -53,13 +53,13 @@ namespace SMTPTool
 
 
     /// <summary>
-    /// Contains matches "334" anywhere in the reply, yet the first three characters are always
+    /// Only a reply that starts with "334" is a challenge; its first three characters are
     /// stripped. For "334 VXNlcm5hbWU6" the rest keeps its leading space, which
     /// Convert.FromBase64String ignores as whitespace.
     /// </summary>
     public static string Decode334(string StringToDecode334, bool EnglishActive)
      {
-      if(StringToDecode334.Contains("334"))
+      if(StringToDecode334.StartsWith("334"))
        {
         string DecodedString = String.Empty;
         DecodedString = StringToDecode334.Remove(0,3);
