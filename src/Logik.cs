@@ -1,6 +1,7 @@
 using System;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace SMTPTool
  {
@@ -76,8 +77,9 @@ namespace SMTPTool
 
       if (NStream.CanRead == true)
        {
-        // Reads ten bytes at a time until no more data is waiting. A reply that arrives in parts
-        // after a pause may be cut short, and Read blocks if the server sends nothing.
+        // Reads ten bytes at a time until no more data is waiting and the last line is a complete
+        // final reply line ("250 ...", not "250-..."), or the server closes. Read blocks if the
+        // server sends nothing.
         byte[] ByteHolder = new byte[10];
         string ReceivedServerAnswerBeforeSt = String.Empty;
         int NumberOfBytesRead = 0;
@@ -87,7 +89,7 @@ namespace SMTPTool
          {
           NumberOfBytesRead = NStream.Read(ByteHolder, 0, ByteHolder.Length);
           ReceivedServerAnswerBeforeSt+= Encoding.ASCII.GetString(ByteHolder, 0, NumberOfBytesRead);         
-         }while(NStream.DataAvailable == true);       
+         }while(NStream.DataAvailable == true || (NumberOfBytesRead > 0 && !Regex.IsMatch(ReceivedServerAnswerBeforeSt, "(^|\n)\\d{3}([^-\n][^\n]*)?\n$")));       
         ReceivedServerAnswer = ReceivedServerAnswerBeforeSt.ToString();
        } // if ende
       else

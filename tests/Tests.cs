@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using SMTPTool;
 using Xunit;
@@ -12,7 +13,8 @@ public class Tests
   TcpListener Listener = new TcpListener(IPAddress.Loopback, 0);
   Form1 Fenster = new Form1();
 
-  // Sends the greeting, then reads one command before each further reply; returns what came in.
+  // Sends the greeting, then reads one command before each further reply, each part of a reply
+  // split at "|" after a pause; returns what came in.
   Task<string> Server(params string[] Antworten)
    {
     Listener.Start();
@@ -33,8 +35,11 @@ public class Tests
             Kommando += Encoding.ASCII.GetString(Puffer, 0, Gelesen);
            } // while ende
           Empfangen += Kommando;
-          byte[] Antwort = Encoding.ASCII.GetBytes(Antworten[i] + "\r\n");
-          Stream.Write(Antwort, 0, Antwort.Length);
+          foreach(string Teil in (Antworten[i] + "\r\n").Split('|'))
+           {
+            Thread.Sleep(200);
+            Stream.Write(Encoding.ASCII.GetBytes(Teil), 0, Teil.Length);
+           } // foreach ende
          } // for ende
         return Empfangen;
        } // using ende
@@ -48,19 +53,21 @@ public class Tests
 
 
   [Fact]
-  public void SessionSendsCrLfLinesAndReportsFailedSend()
+  public void SessionSendsCrLfLinesReadsWholeRepliesAndReportsFailedSend()
    {
-    Task<string> Gespraech = Server("220 hi", "334 VXNlcm5hbWU6");
+    Task<string> Gespraech = Server("220 hi", "250-a\r\n|250 b", "334 VXNlcm5hbWU6");
     Fenster.Decode334 = true;
     Verbinden();
+    Fenster.Senden("EHLO x");
     Fenster.Senden("a\nb");
-    Assert.Equal("a\r\nb\r\n", Gespraech.Result);
+    Assert.Equal("EHLO x\r\na\r\nb\r\n", Gespraech.Result);
+    Assert.Contains("250-a\r\n250 b", Fenster.AusgabeBox.Text);
     Fenster.Trennen();
     Fenster.Senden("NOOP");
     Assert.Contains("220 hi", Fenster.AusgabeBox.Text);
     Assert.Contains("334 VXNlcm5hbWU6\r\n (Username:)", Fenster.AusgabeBox.Text);
     Assert.EndsWith("Could not send" + Environment.NewLine, Fenster.AusgabeBox.Text);
-   } // SessionSendsCrLfLinesAndReportsFailedSend ende
+   } // SessionSendsCrLfLinesReadsWholeRepliesAndReportsFailedSend ende
 
   [Fact]
   public void FailedConnectLeavesProgramNotConnected()
