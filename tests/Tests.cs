@@ -13,8 +13,8 @@ public class Tests
   TcpListener Listener = new TcpListener(IPAddress.Loopback, 0);
   Form1 Fenster = new Form1();
 
-  // Sends the greeting, then reads one command before each further reply, each part of a reply
-  // split at "|" after a pause; returns what came in.
+  // Sends the greeting, then reads one command before each further reply, the parts of a reply
+  // split at "|" with a pause between; returns what came in.
   Task<string> Server(params string[] Antworten)
    {
     Listener.Start();
@@ -37,8 +37,8 @@ public class Tests
           Empfangen += Kommando;
           foreach(string Teil in (Antworten[i] + "\r\n").Split('|'))
            {
-            Thread.Sleep(200);
             Stream.Write(Encoding.ASCII.GetBytes(Teil), 0, Teil.Length);
+            Thread.Sleep(Antworten[i].Contains("|") ? 200 : 0);
            } // foreach ende
          } // for ende
         return Empfangen;
