@@ -17,7 +17,6 @@ namespace SMTPTool
        }
       catch (Exception)
        {
-        Form1 OurObj = new Form1();
         if(EnglishActive == true)
          {
           return("Base64 encode failure");
@@ -39,7 +38,6 @@ namespace SMTPTool
        }
       catch (Exception)
        {
-        Form1 OurObj = new Form1();
         if(EnglishActive == true)
          {
           return("Base64 decode failure");
@@ -61,8 +59,7 @@ namespace SMTPTool
      {
       if(StringToDecode334.StartsWith("334"))
        {
-        string DecodedString = String.Empty;
-        DecodedString = StringToDecode334.Remove(0,3);
+        string DecodedString = StringToDecode334.Remove(0,3);
         DecodedString = Base64DecodeEncode.Decode(DecodedString, EnglishActive);        			
         // The decoded text, or the failure message, is appended in brackets after the untouched
         // reply.

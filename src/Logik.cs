@@ -90,7 +90,7 @@ namespace SMTPTool
           NumberOfBytesRead = NStream.Read(ByteHolder, 0, ByteHolder.Length);
           ReceivedServerAnswerBeforeSt+= Encoding.ASCII.GetString(ByteHolder, 0, NumberOfBytesRead);         
          }while(NStream.DataAvailable == true || (NumberOfBytesRead > 0 && !Regex.IsMatch(ReceivedServerAnswerBeforeSt, "(^|\n)\\d{3}([^-\n][^\n]*)?\n$")));       
-        ReceivedServerAnswer = ReceivedServerAnswerBeforeSt.ToString();
+        ReceivedServerAnswer = ReceivedServerAnswerBeforeSt;
        } // if ende
       else
        {
